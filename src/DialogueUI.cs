@@ -253,7 +253,7 @@ public class DialogueUI : DialogueUIBehaviour
         return !PlayerDataManager.Currencies.HasPremiumChoice(DataManager.CurrentEpisode.file, optionIndex);
     }
 
-    public override IEnumerator RunCommand(Command command)
+    public override IEnumerator RunCommand(Yarn.Command command)
     {
         CommandParser.Parse(command.text);
         yield break;

@@ -1,5 +1,5 @@
 using pie.Control;
-using pie.Control.Game;
+using static pie.Control.Game;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,7 +1,7 @@
 using System.Collections;
 using I2.Loc;
 using pie.Control;
-using pie.Control.Game;
+using static pie.Control.Game;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -52,7 +52,7 @@ public class StartLoader : MonoBehaviour
     {
         PlayerDataManager.Initialize();
         Currency.Initialize();
-        KeyTimer.Initialize();
+        Game.KeyTimer.Initialize();
         SceneManager.LoadScene("Store");
     }
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using pie.Control;
-using pie.Control.Game;
+using static pie.Control.Game;
 using pie.Data.Stories;
 using pie.ui;
 using TMPro;

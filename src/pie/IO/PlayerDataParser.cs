@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
 using pie.Data.Player;
-using pie.Control.Game;
+using static pie.Control.Game;
 using UnityEngine;
 
 namespace pie.IO

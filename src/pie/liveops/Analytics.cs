@@ -3,7 +3,7 @@ using System.Linq;
 using PlayFab;
 using PlayFab.ClientModels;
 using pie.Control;
-using pie.Control.Game;
+using static pie.Control.Game;
 using UnityEngine;
 using UnityEngine.Analytics;
 
