@@ -27,7 +27,7 @@ public class CmdDealWithIt : MonoBehaviour, Command
     {
         Debug.Log("Execute: dealWithIt");
 
-        if (parameters.Count > 1)
+        if (parameters.Count > 0)
         {
             Debug.LogError("incorrect number of parameters to command dealWithIt (expected 0)");
         }

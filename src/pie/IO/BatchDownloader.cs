@@ -46,6 +46,7 @@ namespace pie.IO
         {
             retriesRemaining = RetriesAllowed;
             stage = DownloadThreadStage.Inactive;
+            missingAssets.Clear();
             ErrorDialog.GetComponentInChildren<Button>().onClick.AddListener(() => { SceneManager.LoadScene("Store"); });
             // A background thread does not keep the app alive on quit.
             downloadThread = new Thread(TryDownloadCurrentEpisode) {IsBackground = true};
@@ -121,7 +122,7 @@ namespace pie.IO
             string saveLocation = Path.Combine(Game.Flow.SafeCachePath, canonicalPath);
             if (!File.Exists(saveLocation))
             {
-                var downloadPath = "https://cdn.storyassets.example/gameassets/infinity/" + canonicalPath;
+                var downloadPath = ResourceLoader.CdnBasePath + canonicalPath;
 
                 var result = FileDownloader.DownloadFile(downloadPath, saveLocation, ref retriesRemaining);
                 if (result != DownloadResult.Success)
@@ -137,9 +138,13 @@ namespace pie.IO
             while (DownloadQueue.RemainingDownloads > 0)
             {
                 var canonicalPath = DownloadQueue.PopNextDownload();
-                var downloadPath = "https://cdn.storyassets.example/gameassets/infinity/" + canonicalPath;
+                var downloadPath = ResourceLoader.CdnBasePath + canonicalPath;
 
                 var result = FileDownloader.DownloadFile(downloadPath, Path.Combine(Game.Flow.SafeCachePath, canonicalPath), ref retriesRemaining);
+                if (result == DownloadResult.NotFound)
+                {
+                    missingAssets.Add(canonicalPath);
+                }
                 // A failed asset only aborts once the shared retry budget has run out; before that
                 // it is skipped without retrying.
                 if (result != DownloadResult.Success && retriesRemaining == 0)

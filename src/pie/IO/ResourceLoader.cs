@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using pie.Control.Game;
+using static pie.Control.Game;
 using UnityEngine;
 
 namespace pie.IO
@@ -12,7 +12,12 @@ namespace pie.IO
     /// </summary>
     public static class ResourceLoader
     {
-        public const string CdnBasePath = "https://assets.example/stories/gameassets/infinity/";
+        /// <summary>
+        /// Read from the setting CDN_BASE_PATH (an environment variable); without it, the asset
+        /// store's own address.
+        /// </summary>
+        public static readonly string CdnBasePath =
+            Environment.GetEnvironmentVariable("CDN_BASE_PATH") ?? "https://assets.example/stories/gameassets/infinity/";
         /// <summary>
         /// The key is the extensionless relative path, for example "images/backgrounds/x". Textures
         /// loaded from Resources are never added to this cache.
@@ -276,11 +281,14 @@ namespace pie.IO
         }
         
         private static string DownloadAndStoreManifest() {
-            // The text is stored whatever the request returned, so a failed download can leave
-            // that result cached under the versioned name.
-            var manifestText = LoadFromCDN(manifestPath).text;
-            StoreManifest(manifestText);
-            return manifestText;
+            // Only a manifest that downloaded without error is stored, so a failed download is
+            // tried again on the next load.
+            var www = LoadFromCDN(manifestPath);
+            if (www.error == null)
+            {
+                StoreManifest(www.text);
+            }
+            return www.text;
         }
         
         private static void StoreManifest(string manifestText)
