@@ -1,5 +1,6 @@
 // Stand-in for Unity's remote settings service: fetches its JSON over HTTP from the address the
-// host sets, at the first frame and on ForceUpdate, and raises Completed on the main thread.
+// host sets, at the first frame and on ForceUpdate, and raises Completed on the main thread at the
+// first frame after the request, once it has finished.
 using System;
 using Newtonsoft.Json.Linq;
 
@@ -40,9 +41,13 @@ namespace UnityEngine
             {
                 ForceUpdate();
             }
-            if (request == null || !request.isDone)
+            if (request == null)
             {
                 return;
+            }
+            while (!request.isDone)
+            {
+                System.Threading.Thread.Sleep(1);
             }
             var answer = request;
             request = null;

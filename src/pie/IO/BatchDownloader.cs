@@ -111,8 +111,8 @@ namespace pie.IO
             {
                 downloadException = e;
                 stage = DownloadThreadStage.Failed;
-                // The rethrow ends the thread; the stage set above is what the UI reacts to.
-                throw;
+                // The thread ends here; the stage set above is what the UI reacts to. (Rethrown,
+                // the exception would end the whole process on .NET, not only this thread.)
             }
         }
 
