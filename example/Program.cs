@@ -171,7 +171,8 @@ public static class Program
                     Console.WriteLine(indent + "dropdown " + name + ": " + dropdown.value + " of " + string.Join(" | ", dropdown.options.Select(o => o.text)));
                     break;
                 case RawImage image:
-                    Console.WriteLine(indent + "image " + name + ": " + (image.texture != null ? image.texture.width + "x" + image.texture.height : "colour " + Hex(image.color)));
+                    Console.WriteLine(indent + "image " + name + ": " + (image.texture != null ? image.texture.width + "x" + image.texture.height : "colour " + Hex(image.color))
+                        + (go.transform.localPosition.x != 0 ? " x=" + go.transform.localPosition.x : string.Empty));
                     break;
                 case Image _:
                     Console.WriteLine(indent + "image " + name);

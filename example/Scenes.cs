@@ -239,7 +239,7 @@ public static class Scenes
         detail.PlayButtonRestartState = Button("Replay", t, "Play again");
         detail.RestartButton = Button("Restart", t, "Restart");
         detail.BookmarkButton = Button("Bookmark", t, "Bookmark");
-        detail.BookmarkButtonIcon = Obj("Bookmarked", detail.BookmarkButton.transform);
+        detail.BookmarkButtonIcon = Obj("Bookmarked", detail.BookmarkButton.transform).AddComponent<Image>().gameObject;
         detail.Background = Closer(detail.gameObject, prefabs, Button("CloseDetail", t, "Close"));
         store.Detail = detail;
 

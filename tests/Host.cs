@@ -1,0 +1,104 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using Xunit;
+
+/// <summary>
+/// Runs the game's console host in a child process, with a data folder of its own, and reads what
+/// it prints for each command.
+/// </summary>
+public sealed class Host : IDisposable
+{
+    readonly Process process;
+    readonly StringBuilder output = new StringBuilder();
+
+    public Host(string data = null, params string[] options)
+    {
+        Data = data ?? Directory.CreateTempSubdirectory("game-test").FullName;
+        var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+        info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "example.dll"));
+        info.ArgumentList.Add("--data");
+        info.ArgumentList.Add(Data);
+        foreach (var option in options)
+        {
+            info.ArgumentList.Add(option);
+        }
+        process = Process.Start(info);
+        Screen = ReadScreen();
+    }
+
+    public string Data { get; }
+
+    /// <summary>
+    /// What the last command printed: its log lines and the screen.
+    /// </summary>
+    public string Screen { get; private set; }
+
+    /// <summary>
+    /// Everything printed so far.
+    /// </summary>
+    public string Output { get { return output.ToString(); } }
+
+    /// <summary>
+    /// A phone launch on a fresh data folder, through the consent screen to the store.
+    /// </summary>
+    public static Host AtStore()
+    {
+        var host = new Host();
+        host.Send("click Accept");
+        host.WaitFor("== Store");
+        return host;
+    }
+
+    public string Send(string command)
+    {
+        process.StandardInput.WriteLine(command);
+        return Screen = ReadScreen();
+    }
+
+    /// <summary>
+    /// Runs the game a simulated second at a time until the text shows (the download thread runs
+    /// in real time).
+    /// </summary>
+    public string WaitFor(string text, int seconds = 120)
+    {
+        for (var i = 0; i < seconds && !Screen.Contains(text); i++)
+        {
+            Send("wait 1");
+        }
+        Assert.Contains(text, Screen);
+        return Screen;
+    }
+
+    /// <summary>
+    /// Plays the season's next episode from the store until its first line shows.
+    /// </summary>
+    public string Play(string season)
+    {
+        Send("click " + season);
+        Send("click Play");
+        return WaitFor("== Episode");
+    }
+
+    string ReadScreen()
+    {
+        var screen = new StringBuilder();
+        string line;
+        while ((line = process.StandardOutput.ReadLine()) != null && line != "==")
+        {
+            screen.AppendLine(line);
+        }
+        output.Append(screen);
+        return screen.ToString();
+    }
+
+    public void Dispose()
+    {
+        process.StandardInput.WriteLine("quit");
+        if (!process.WaitForExit(10000))
+        {
+            process.Kill();
+        }
+    }
+}
