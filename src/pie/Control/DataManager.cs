@@ -97,12 +97,12 @@ public static class DataManager
 	{
 		PlayerDataManager.Currencies.AddDiamonds(Game.Remote.DiamondsPerEpisode);
 		Analytics.TrackStoryEventWithReplay("episode_finished", null);
-		// Both events are tracked before SetEpisodeCompleted changes the season data.
+		// The season counts as finished once this episode is marked completed.
+		currentSeasonData.SetEpisodeCompleted();
 		if (IsCurrentSeasonFinished())
 		{
 			Analytics.TrackStoryEventWithReplay("season_finished", null);
 		}
-		currentSeasonData.SetEpisodeCompleted();
 		PlayerDataManager.SaveData();
 	}
 
