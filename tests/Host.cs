@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 /// <summary>
@@ -29,6 +30,10 @@ public sealed class Host : IDisposable
     }
 
     public string Data { get; }
+
+    public string SavePath { get { return Path.Combine(Data, "persistent", "playerData.json"); } }
+
+    public JObject Save { get { return JObject.Parse(File.ReadAllText(SavePath)); } }
 
     /// <summary>
     /// What the last command printed: its log lines and the screen.
@@ -79,6 +84,30 @@ public sealed class Host : IDisposable
         Send("click " + season);
         Send("click Play");
         return WaitFor("== Episode");
+    }
+
+    /// <summary>
+    /// Quits, changes the save file, and launches again on the same data up to the store.
+    /// </summary>
+    public Host Relaunch(Action<JObject> change)
+    {
+        Dispose();
+        var save = Save;
+        change(save);
+        File.WriteAllText(SavePath, save.ToString());
+        var again = new Host(Data);
+        again.WaitFor("== Store");
+        return again;
+    }
+
+    public static void AssertInOrder(string text, params string[] parts)
+    {
+        var at = 0;
+        foreach (var part in parts)
+        {
+            at = text.IndexOf(part, at, StringComparison.Ordinal);
+            Assert.True(at >= 0, part + " missing or out of order");
+        }
     }
 
     string ReadScreen()

@@ -2,17 +2,13 @@ using System;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Host;
 
 /// <summary>
 /// The jobs from launch to the store, each run through the host as a player would.
 /// </summary>
 public class StartTests
 {
-    static string SavePath(Host host)
-    {
-        return Path.Combine(host.Data, "persistent", "playerData.json");
-    }
-
     [Fact]
     public void PhoneLaunchAsksConsentOnceThenOpensTheStore()
     {
@@ -82,30 +78,6 @@ public class StartTests
         }
     }
 
-    /// <summary>
-    /// Quits the host, changes its save file, and launches again on the same data.
-    /// </summary>
-    static Host Relaunch(Host host, Action<JObject> change)
-    {
-        host.Dispose();
-        var save = JObject.Parse(File.ReadAllText(SavePath(host)));
-        change(save);
-        File.WriteAllText(SavePath(host), save.ToString());
-        var again = new Host(host.Data);
-        again.WaitFor("== Store");
-        return again;
-    }
-
-    static void AssertInOrder(string text, params string[] parts)
-    {
-        var at = 0;
-        foreach (var part in parts)
-        {
-            at = text.IndexOf(part, at, StringComparison.Ordinal);
-            Assert.True(at >= 0, part + " missing or out of order");
-        }
-    }
-
     [Fact]
     public void StoreHasARowPerFranchiseAndGenreBookmarksBannerAndVersion()
     {
@@ -154,7 +126,7 @@ public class StartTests
         Assert.Contains("UTNotifications: #1 cancelled", host.Screen);
         Assert.DoesNotContain("NextKey", host.Screen);
 
-        using (var again = Relaunch(host, save =>
+        using (var again = host.Relaunch(save =>
         {
             save["Currencies"]["Keys"] = 0;
             save["Currencies"]["NextKeyTime"] = DateTime.UtcNow.AddSeconds(-70);
@@ -171,13 +143,13 @@ public class StartTests
     public void KeyRecoveryStopsAtMaxKeysAndLeavesOutKeysGrantedLive()
     {
         var host = Host.AtStore();
-        host = Relaunch(host, save =>
+        host = host.Relaunch(save =>
         {
             save["Currencies"]["Keys"] = 0;
             save["Currencies"]["NextKeyTime"] = DateTime.UtcNow.AddSeconds(-1000);
         });
         Assert.Contains("Recovered 3 keys from background time", host.Output);
-        using (var again = Relaunch(host, save =>
+        using (var again = host.Relaunch(save =>
         {
             save["Currencies"]["Keys"] = 1;
             save["Currencies"]["OfflineKeysGained"] = 1;
@@ -196,7 +168,7 @@ public class StartTests
         Assert.Contains("toggle Music: on", host.Screen);
         host.Send("toggle Music off");
         Assert.Contains("Toggling music to False", host.Screen);
-        using (var again = Relaunch(host, save => { }))
+        using (var again = host.Relaunch(save => { }))
         {
             Assert.Contains("toggle Music: off", again.Screen);
             Assert.Contains("audio Dialogue: noir stopped", again.Play("Night Shift"));
@@ -254,7 +226,7 @@ public class StartTests
             Assert.Contains("season_opened {episode=1, season=1, series=night, version=1.0, build=41, manifest=3, keys=3, diamonds=12}", host.Send("click Night Shift"));
             host.Send("click Bookmark");
             Assert.Contains("text Keys: 2", host.Send("debug ResetData"));
-            Assert.Empty(JObject.Parse(File.ReadAllText(SavePath(host)))["Profile"]["Bookmarks"]);
+            Assert.Empty(host.Save["Profile"]["Bookmarks"]);
             Assert.NotEmpty(Directory.GetFileSystemEntries(Path.Combine(host.Data, "cache")));
             host.Send("debug ClearFileCache");
             Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(host.Data, "cache")));
