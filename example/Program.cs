@@ -124,13 +124,8 @@ public static class Program
     /// </summary>
     static T Find<T>(string name) where T : class
     {
-        return Engine.Roots.SelectMany(Objects).Where(go => go.activeInHierarchy && (name == null || go.name == name))
+        return Engine.AllObjects().Where(go => go.activeInHierarchy && (name == null || go.name == name))
             .Select(go => go.GetComponent<T>()).LastOrDefault(c => c != null);
-    }
-
-    static System.Collections.Generic.IEnumerable<GameObject> Objects(GameObject go)
-    {
-        return new[] { go }.Concat(go.transform.Cast<Transform>().SelectMany(t => Objects(t.gameObject)));
     }
 
     static void Print()

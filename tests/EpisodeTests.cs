@@ -96,10 +96,7 @@ public class EpisodeTests
     {
         using (var host = Host.AtStore())
         {
-            host.Play("Harbor Lights");
-            host.Send("hold Space");
-            var choices = host.WaitFor("button PremiumChoice");
-            host.Send("release Space");
+            var choices = host.PlayToFirstChoice();
             AssertInOrder(choices, "text ChoiceText: The lighthouse", "text ChoiceText: The old cafe", "text Price: 3", "text Diamonds: 2");
             var refused = host.Send("click PremiumChoice");
             AssertInOrder(refused, "button PremiumChoice", "text MessageDialogTitle: Not enough diamonds");
@@ -125,10 +122,7 @@ public class EpisodeTests
     {
         using (var host = Host.AtStore())
         {
-            host.Play("Harbor Lights");
-            host.Send("hold Space");
-            host.WaitFor("button PremiumChoice");
-            host.Send("release Space");
+            host.PlayToFirstChoice();
             Assert.Contains("audio Dialogue: calm stopped", host.Send("key Alpha1"));
             Assert.Contains("Execute: setMusic (stop music)", host.Screen);
             host.Send("hold Space");
@@ -146,15 +140,13 @@ public class EpisodeTests
     {
         using (var host = Host.AtStore())
         {
-            host.Play("Harbor Lights");
-            host.Send("hold Space");
-            host.WaitFor("button PremiumChoice");
-            host.Send("release Space");
+            host.PlayToFirstChoice();
             host.Send("key Alpha1");
             Assert.Equal("Lighthouse", (string)host.Save["Seasons"][0]["State"]["Node"]);
 
             host.Send("click Home");
             host.WaitFor("== Store");
+            Assert.Contains("episode_closed {episode=1", host.Output);
             host.Send("click Harbor Lights");
             Assert.Contains("text PlayLabel: Continue", host.Screen);
             host.Send("click Play");

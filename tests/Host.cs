@@ -87,6 +87,18 @@ public sealed class Host : IDisposable
     }
 
     /// <summary>
+    /// Plays Harbor Lights from the store, holding Space, up to its first choice.
+    /// </summary>
+    public string PlayToFirstChoice()
+    {
+        Play("Harbor Lights");
+        Send("hold Space");
+        var choices = WaitFor("button PremiumChoice");
+        Send("release Space");
+        return choices;
+    }
+
+    /// <summary>
     /// Quits, changes the save file, and launches again on the same data up to the store.
     /// </summary>
     public Host Relaunch(Action<JObject> change)

@@ -21,8 +21,6 @@ namespace SimpleFileBrowser
 
         static bool answered;
 
-        public static bool IsOpen { get; private set; }
-
         public static string Result { get; private set; }
 
         public static void SetFilters(bool showAllFilesFilter, params Filter[] filters)
@@ -35,14 +33,12 @@ namespace SimpleFileBrowser
 
         public static IEnumerator WaitForLoadDialog(bool folderMode = false, string initialPath = null, string title = "Load", string loadButtonText = "Select")
         {
-            IsOpen = true;
             answered = false;
             Debug.Log("FileBrowser: " + title);
             while (!answered)
             {
                 yield return null;
             }
-            IsOpen = false;
         }
 
         public static void Answer(string path)

@@ -164,8 +164,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isPlaying { get { return playing != null; } }
-
         public bool Play()
         {
             playing = clip;

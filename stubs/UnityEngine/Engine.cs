@@ -37,7 +37,7 @@ namespace UnityEngine
         /// <summary>
         /// Every object of the scene and of the kept roots, depth-first in hierarchy order.
         /// </summary>
-        internal static IEnumerable<GameObject> AllObjects()
+        public static IEnumerable<GameObject> AllObjects()
         {
             var stack = new Stack<Transform>(Enumerable.Reverse(roots.ToList()));
             while (stack.Count > 0)
