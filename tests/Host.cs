@@ -13,11 +13,12 @@ public sealed class Host : IDisposable
 {
     readonly Process process;
     readonly StringBuilder output = new StringBuilder();
+    readonly StringBuilder errors = new StringBuilder();
 
     public Host(string data = null, params string[] options)
     {
         Data = data ?? Directory.CreateTempSubdirectory("game-test").FullName;
-        var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+        var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
         info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "example.dll"));
         info.ArgumentList.Add("--data");
         info.ArgumentList.Add(Data);
@@ -26,6 +27,8 @@ public sealed class Host : IDisposable
             info.ArgumentList.Add(option);
         }
         process = Process.Start(info);
+        process.ErrorDataReceived += (sender, e) => errors.AppendLine(e.Data);
+        process.BeginErrorReadLine();
         Screen = ReadScreen();
     }
 
@@ -64,7 +67,7 @@ public sealed class Host : IDisposable
 
     /// <summary>
     /// Runs the game a simulated second at a time until the text shows (the download thread runs
-    /// in real time).
+    /// in real time), then a few frames more, so that a scene loaded in the last frame has started.
     /// </summary>
     public string WaitFor(string text, int seconds = 120)
     {
@@ -72,8 +75,10 @@ public sealed class Host : IDisposable
         {
             Send("wait 1");
         }
-        Assert.Contains(text, Screen);
-        return Screen;
+        var found = Screen;
+        Assert.True(found.Contains(text), text + " not shown\n" + errors + Output.Substring(Math.Max(0, Output.Length - 3000)));
+        Send("wait 0.1");
+        return found;
     }
 
     /// <summary>
