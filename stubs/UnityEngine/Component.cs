@@ -30,11 +30,6 @@ namespace UnityEngine
         {
             return owner.GetComponentInParent<T>();
         }
-
-        public void SendMessage(string methodName)
-        {
-            owner.SendMessage(methodName);
-        }
     }
 
     public class Behaviour : Component
@@ -77,13 +72,6 @@ namespace UnityEngine
             {
                 Engine.Wake(gameObject);
             }
-        }
-
-        public int childCount { get { return children.Count; } }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
         }
 
         public int GetSiblingIndex()

@@ -177,15 +177,12 @@ namespace UnityEngine
 
         public static int height { get; set; } = 1280;
 
-        public static bool fullScreen { get; set; } = true;
-
         public static Rect safeArea { get; set; } = new Rect(0, 0, 720, 1280);
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             Screen.width = width;
             Screen.height = height;
-            fullScreen = fullscreen;
         }
     }
 
