@@ -127,7 +127,7 @@ public class EpisodeTests
             Assert.Contains("Execute: setMusic (stop music)", host.Screen);
             host.Send("hold Space");
             var end = host.WaitFor("EpisodeComplete");
-            AssertInOrder(host.Output, "Execute: playSound door", "Execute: setScene lighthouse_night", "'images/backgrounds/lighthouse_night.png'",
+            AssertInOrder(host.Output, "Execute: playSound door", "Execute: setScene lighthouse_night", "'images/backgrounds/lighthouse_night.png'", "Execute: setMusic calm",
                 "Execute: setBgColor #203040", "Execute: setAlias Tom tom_young", "'images/characters/tom_young/happy1.png'",
                 "Execute: dealWithIt", "Execute: setMainActorTom");
             AssertInOrder(end, "image Background: colour #203040FF", "text LeftName: Tom", "audio Dialogue: calm paused");
