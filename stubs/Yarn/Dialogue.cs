@@ -31,6 +31,10 @@ namespace Yarn
     public class Option
     {
         public string text;
+
+        /// <summary>
+        /// The node the option leads to.
+        /// </summary>
         public string id;
         public string[] tags;
     }

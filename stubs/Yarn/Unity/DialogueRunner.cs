@@ -108,7 +108,7 @@ namespace Yarn.Unity
                 // A line is held back until the next one, so that the node's last line can be the
                 // line of its choice.
                 Line held = null;
-                var options = new List<KeyValuePair<Option, string>>();
+                var options = new List<Option>();
                 var branches = new Stack<Branch>();
                 var active = true;
                 var stopped = false;
@@ -151,8 +151,7 @@ namespace Yarn.Unity
                         var close = text.IndexOf("]]");
                         var target = text.Substring(2, close - 2).Split('|');
                         var tags = text.Substring(close + 2).Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
-                        var option = new Option { text = target[0], id = target[1], tags = tags.Select(t => t.TrimStart('#')).ToArray() };
-                        options.Add(new KeyValuePair<Option, string>(option, target[1]));
+                        options.Add(new Option { text = target[0], id = target[1], tags = tags.Select(t => t.TrimStart('#')).ToArray() });
                         continue;
                     }
                     if (held != null)
@@ -184,12 +183,12 @@ namespace Yarn.Unity
                     var line = held ?? new Line { text = string.Empty };
                     line.isChoice = true;
                     var chosen = -1;
-                    yield return dialogueUI.RunOptions(new Choice { line = line, options = options.Select(o => o.Key).ToList() }, index => chosen = index);
+                    yield return dialogueUI.RunOptions(new Choice { line = line, options = options }, index => chosen = index);
                     while (chosen < 0)
                     {
                         yield return null;
                     }
-                    nodeName = options[chosen].Value;
+                    nodeName = options[chosen].id;
                 }
                 else if (held != null)
                 {
