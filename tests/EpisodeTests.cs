@@ -17,16 +17,14 @@ public class EpisodeTests
             host.Send("debug CompleteEpisode");
             Assert.Contains("text MessageDialogTitle: Out of keys", host.Send("click EndContinue"));
 
-            host.Send("click Home");
-            host.WaitFor("== Store");
+            host.Home();
             AssertInOrder(host.Send("click Night Shift"), "text EpisodeNumber: Episode 2 of 2", "text PlayLabel: Play", "image KeyIcon");
             host.Send("debug AddKey");
             host.Send("click Play");
             host.WaitFor("== Episode");
             Assert.Contains("episode_started {key_cost=1, replay=0, episode=2, season=1, series=night, version=1.0, build=41, manifest=3, keys=0", host.Output);
 
-            host.Send("click Home");
-            host.WaitFor("== Store");
+            host.Home();
             var detail = host.Send("click Night Shift");
             Assert.Contains("text PlayLabel: Continue", detail);
             Assert.DoesNotContain("KeyIcon", detail);
@@ -51,8 +49,7 @@ public class EpisodeTests
                 Assert.True(File.Exists(Path.Combine(host.Data, "cache", asset)), asset);
             }
 
-            host.Send("click Home");
-            host.WaitFor("== Store");
+            host.Home();
             host.Send("offline");
             host.Send("click Harbor Lights");
             host.Send("click Play");
@@ -144,8 +141,7 @@ public class EpisodeTests
             host.Send("key Alpha1");
             Assert.Equal("Lighthouse", (string)host.Save["Seasons"][0]["State"]["Node"]);
 
-            host.Send("click Home");
-            host.WaitFor("== Store");
+            host.Home();
             Assert.Contains("episode_closed {episode=1", host.Output);
             host.Send("click Harbor Lights");
             Assert.Contains("text PlayLabel: Continue", host.Screen);
@@ -202,8 +198,7 @@ public class EpisodeTests
         {
             host.Play("Night Shift");
             host.Send("debug CompleteEpisode");
-            host.Send("click Home");
-            host.WaitFor("== Store");
+            host.Home();
             host.Send("click Night Shift");
             host.Send("click Restart");
             host.Send("click RestartEpisode");
@@ -211,8 +206,7 @@ public class EpisodeTests
             Assert.Contains("episode_restarted {episode=2, season=1, series=night, version=1.0, build=41, manifest=3, keys=1", host.Output);
             Assert.Equal(1, (int)host.Save["Seasons"][0]["ReplayCount"]["0"]);
 
-            host.Send("click Home");
-            host.WaitFor("== Store");
+            host.Home();
             host.Send("click Night Shift");
             host.Send("click Restart");
             host.Send("click RestartSeason");

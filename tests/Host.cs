@@ -92,6 +92,15 @@ public sealed class Host : IDisposable
     }
 
     /// <summary>
+    /// Leaves an episode by its Home button for the store.
+    /// </summary>
+    public string Home()
+    {
+        Send("click Home");
+        return WaitFor("== Store");
+    }
+
+    /// <summary>
     /// Plays Harbor Lights from the store, holding Space, up to its first choice.
     /// </summary>
     public string PlayToFirstChoice()

@@ -92,8 +92,7 @@ public class StartTests
             Assert.DoesNotContain("slider", store);
 
             host.Play("Night Shift");
-            host.Send("click Home");
-            AssertInOrder(host.WaitFor("== Store"), "RowTitle: Continue reading", "button Night Shift", "slider ProgressBar: 0.25", "RowTitle: Drama");
+            AssertInOrder(host.Home(), "RowTitle: Continue reading", "button Night Shift", "slider ProgressBar: 0.25", "RowTitle: Drama");
         }
     }
 
@@ -181,8 +180,7 @@ public class StartTests
         using (var host = Host.AtStore())
         {
             host.Play("Night Shift");
-            host.Send("click Home");
-            host.WaitFor("== Store");
+            host.Home();
             host.Send("click Night Shift");
             Assert.Contains("button RestartEpisode", host.Send("click Restart"));
             var screen = host.Send("key Escape");
