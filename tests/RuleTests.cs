@@ -167,7 +167,8 @@ public class RuleTests
         Assert.Equal(DownloadResult.NotFound, FileDownloader.DownloadFile(server.AssetsUrl + "songs/none.ogg", Path.Combine(folder, "none.ogg"), ref retries));
         Assert.Equal(2, retries);
         server.Stop();
-        Assert.Equal(DownloadResult.Failure, FileDownloader.DownloadFile(server.AssetsUrl + "songs/calm.ogg", Path.Combine(folder, "b.ogg"), ref retries));
+        // Port 0 never answers, while the stopped server's port may be taken by another test's host.
+        Assert.Equal(DownloadResult.Failure, FileDownloader.DownloadFile("http://127.0.0.1:0/songs/calm.ogg", Path.Combine(folder, "b.ogg"), ref retries));
         Assert.Equal(0, retries);
     }
 
