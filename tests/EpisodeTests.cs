@@ -106,10 +106,7 @@ public class EpisodeTests
 
             host.Send("debug CompleteEpisode");
             host.Send("click EndRestart");
-            host.Send("hold Space");
-            var again = host.WaitFor("button Choice\n");
-            Assert.DoesNotContain("PremiumChoice", again);
-            host.Send("release Space");
+            Assert.DoesNotContain("PremiumChoice", host.SkipTo("button Choice\n"));
             Assert.Contains("User clicked option 1 with id Cafe", host.Send("key Alpha2"));
         }
     }
@@ -122,8 +119,7 @@ public class EpisodeTests
             host.PlayToFirstChoice();
             Assert.Contains("audio Dialogue: calm stopped", host.Send("key Alpha1"));
             Assert.Contains("Execute: setMusic (stop music)", host.Screen);
-            host.Send("hold Space");
-            var end = host.WaitFor("EpisodeComplete");
+            var end = host.SkipTo("EpisodeComplete");
             AssertInOrder(host.Output, "Execute: playSound door", "Execute: setScene lighthouse_night", "'images/backgrounds/lighthouse_night.png'", "Execute: setMusic calm",
                 "Execute: setBgColor #203040", "Execute: setAlias Tom tom_young", "'images/characters/tom_young/happy1.png'",
                 "Execute: dealWithIt", "Execute: setMainActorTom");
@@ -149,9 +145,7 @@ public class EpisodeTests
             host.WaitFor("text DialogueText: The light");
             Assert.Contains("episode_continued {node=Lighthouse", host.Output);
 
-            host.Send("hold Space");
-            host.WaitFor("EpisodeComplete");
-            host.Send("release Space");
+            host.SkipTo("EpisodeComplete");
             var state = host.Save["Seasons"][0]["State"];
             Assert.Equal("#203040", (string)state["Background"]);
             Assert.Equal("calm", (string)state["Music"]);
@@ -170,9 +164,7 @@ public class EpisodeTests
         using (var host = Host.AtStore())
         {
             host.Play("Night Shift");
-            host.Send("hold Space");
-            AssertInOrder(host.WaitFor("EpisodeComplete"), "text Keys: 2", "text EpisodeComplete: Episode complete!", "button EndContinue", "button EndRestart");
-            host.Send("release Space");
+            AssertInOrder(host.SkipTo("EpisodeComplete"), "text Keys: 2", "text EpisodeComplete: Episode complete!", "button EndContinue", "button EndRestart");
             Assert.Contains("PlayFab event: episode_finished {episode=1, season=1, series=night, version=1.0, build=41, manifest=3, keys=2, diamonds=4}", host.Output);
 
             host.Send("click EndRestart");
@@ -181,8 +173,7 @@ public class EpisodeTests
             host.Send("debug CompleteEpisode");
             host.Send("click EndContinue");
             host.WaitFor("== Episode");
-            host.Send("hold Space");
-            var last = host.WaitFor("SeasonComplete");
+            var last = host.SkipTo("SeasonComplete");
             AssertInOrder(last, "text SeasonComplete: You finished the season!", "button EndHome");
             Assert.DoesNotContain("EndContinue", last);
             Assert.Contains("season_finished", host.Output);

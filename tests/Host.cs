@@ -101,15 +101,23 @@ public sealed class Host : IDisposable
     }
 
     /// <summary>
-    /// Plays Harbor Lights from the store, holding Space, up to its first choice.
+    /// Holds Space (the dialogue's fast-forward key) until the text shows.
+    /// </summary>
+    public string SkipTo(string text)
+    {
+        Send("hold Space");
+        var found = WaitFor(text);
+        Send("release Space");
+        return found;
+    }
+
+    /// <summary>
+    /// Plays Harbor Lights from the store, fast, up to its first choice.
     /// </summary>
     public string PlayToFirstChoice()
     {
         Play("Harbor Lights");
-        Send("hold Space");
-        var choices = WaitFor("button PremiumChoice");
-        Send("release Space");
-        return choices;
+        return SkipTo("button PremiumChoice");
     }
 
     /// <summary>
