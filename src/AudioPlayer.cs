@@ -7,6 +7,7 @@ public class AudioPlayer : MonoBehaviour
 {
     AudioClip currentSong;
     AudioSource source;
+    bool pausedWhilePlaying;
 
     void Awake()
     {
@@ -65,13 +66,19 @@ public class AudioPlayer : MonoBehaviour
 
     public void Pause()
     {
+        pausedWhilePlaying = source.isPlaying;
         source.Pause();
     }
 
     public void Unpause()
     {
-        // Stop rewinds to 0, so a nonzero time while not playing means paused; anything else
-        // restarts from the beginning.
+        // Only what Pause found playing is resumed, so a song that music off never started or
+        // that was stopped stays silent. Stop rewinds to 0, so a nonzero time while not playing
+        // means paused; anything else restarts from the beginning.
+        if (!pausedWhilePlaying)
+        {
+            return;
+        }
         if (!source.isPlaying && source.time != 0)
         { // unpause
             source.UnPause();

@@ -50,9 +50,8 @@ public class DialogueUI : DialogueUIBehaviour
         {
             Debug.Log("Started from episode scene, loading test episode");
             dialogueRunner.sourceText[0] = TestEpisode;
-            // The test path never calls SetupLineRunner, so lineRunner stays unset there and
-            // Update uses it.
             state = new EpisodeState();
+            SetupLineRunner();
             dialogueRunner.StartDialogue("Start");
         }
         else
@@ -97,7 +96,7 @@ public class DialogueUI : DialogueUIBehaviour
 
     private void SetupLineRunner()
     {
-        lineRunner = new LineRunner(DataManager.CurrentEpisode.LeadActor, DialogueText, state, visual, player);
+        lineRunner = new LineRunner(DataManager.CurrentEpisode?.LeadActor, DialogueText, state, visual, player);
     }
 
     // Handles input on dialogue screen (no button input used).

@@ -7,6 +7,6 @@ public class NotchAdjuster : MonoBehaviour
     private void Start() 
     {
         // Applied once at Start; later safe-area changes are not followed.
-        this.transform.Translate(0, -Screen.safeArea.y - AdditionalOffset, 0);
+        this.transform.Translate(0, -(Screen.height - Screen.safeArea.yMax) - AdditionalOffset, 0);
     }
 }

@@ -26,6 +26,7 @@ public class ProgressiveText : MonoBehaviour
 		set
 		{
 			goalText = value;
+			openHtmlTags.Clear();
 			currentCharacter = 0;
 			timeToNext = 0f;
 			skipping = false;
@@ -105,7 +106,7 @@ public class ProgressiveText : MonoBehaviour
 				int i = currentCharacter + 1;
 				string tag = string.Empty;
 				bool isClosing = false;
-				for (; goalText[i] != '>' && i < goalText.Length; i++)
+				for (; i < goalText.Length && goalText[i] != '>'; i++)
 				{
 					if (goalText[i] == '/')
 					{
@@ -117,7 +118,16 @@ public class ProgressiveText : MonoBehaviour
 					}
 				}
 
-				if (tag.Length > 0)
+				// A '<' with no '>' after it is plain text.
+				if (i == goalText.Length)
+				{
+					currentCharacter++;
+					return;
+				}
+
+				// A self-closing tag such as "<br/>" neither opens nor closes a span.
+				bool isSelfClosing = goalText[i - 1] == '/' && goalText[currentCharacter + 1] != '/';
+				if (tag.Length > 0 && !isSelfClosing)
 				{
 					if (isClosing)
 					{

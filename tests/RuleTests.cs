@@ -109,7 +109,7 @@ public class RuleTests
     {
         var nodes = new[]
         {
-            new Yarn.NodeInfo { title = "Start", background = "park", music = "", body = "Anna: Hi #Happy @Bell\nNarration: no tags\n<<setScene street>>\n<<setMusic>>" },
+            new Yarn.NodeInfo { title = "Start", background = "park", music = "", body = "Anna: Hi #Happy @Bell\nAnna: It is # 1 # @Bell\nNarration: no tags\n<<setScene street>>\n<<setMusic>>" },
             new Yarn.NodeInfo { title = "Next", music = "theme", body = "<<setAlias Anna Marie anna_old>>\nAnna Marie: Hello #sad2\n<<playSound door>>\n<<setMusic night>>" },
         };
         var assets = new AssetListBuilder().GenerateAssetList(nodes);
@@ -143,6 +143,25 @@ public class RuleTests
         Assert.Contains("I <b>lo<i>v</i></b>", seen);
         Assert.Equal("I <b>lo<i>v</i>e</b> it", seen.Last());
         Assert.Equal(1, finished);
+
+        // A '<' that opens no tag is typed as a character.
+        typer.GoalText = "1 < 2";
+        for (var i = 0; i < 50; i++)
+        {
+            Engine.Step();
+        }
+        Assert.Equal("1 < 2", text.text);
+        Assert.Equal(2, finished);
+    }
+
+    [Fact]
+    public void NotchMovesTheTopBarDownByTheTopInset()
+    {
+        Screen.safeArea = new Rect(0, 0, 720, 1200);
+        var bar = new GameObject("TopBar").AddComponent<NotchAdjuster>();
+        Engine.Step();
+        Screen.safeArea = new Rect(0, 0, 720, 1280);
+        Assert.Equal(-80, bar.transform.localPosition.y);
     }
 
     [Fact]

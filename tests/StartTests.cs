@@ -171,6 +171,13 @@ public class StartTests
         {
             Assert.Contains("toggle Music: off", again.Screen);
             Assert.Contains("audio Dialogue: noir stopped", again.Play("Night Shift"));
+
+            // The dealWithIt command's pause and unpause leave a song that never started silent.
+            again.Home();
+            again.PlayToFirstChoice();
+            again.Send("key Alpha1");
+            again.SkipTo("EpisodeComplete");
+            Assert.Contains("audio Dialogue: calm stopped", again.Send("wait 6"));
         }
     }
 

@@ -332,6 +332,8 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
+
+        public float yMax { get { return y + height; } }
     }
 
     public struct Color : IEquatable<Color>

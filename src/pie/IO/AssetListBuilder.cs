@@ -106,7 +106,12 @@ namespace pie.IO
 
                     // Add #emotion1 by default if # has no digit
                     string emotion = tag.Substring(1).ToLower().Trim();
-                    // A bare "#" leaves an empty emotion, and reading its last character throws.
+                    // A bare "#" names no emotion (the line keeps the actor's mood), so it needs no
+                    // image.
+                    if (emotion.Length == 0)
+                    {
+                        continue;
+                    }
                     if (!char.IsDigit(emotion[emotion.Length - 1]))
                     {
                         emotion += "1";
