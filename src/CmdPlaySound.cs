@@ -18,12 +18,15 @@ public class CmdPlaySound : MonoBehaviour, Command {
 	
 	/// <summary>
 	/// Expects exactly one parameter, the sound path; extra ones are logged as an error but
-	/// ignored.
+	/// ignored, and none is logged and does nothing.
 	/// </summary>
 	public void Execute(List<string> parameters) {
-        Debug.Log ("Execute: playSound " + parameters [0]);
+        Debug.Log ("Execute: playSound " + string.Join (" ", parameters));
 		if (parameters.Count != 1) {
 			Debug.LogError ("incorrect number of parameters to command playSound (expected 1)");
+		}
+		if (parameters.Count == 0) {
+			return;
 		}
 
 		var clipName = parameters [0];

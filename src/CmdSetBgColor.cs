@@ -13,7 +13,7 @@ public class CmdSetBgColor : MonoBehaviour, Command {
 			Debug.LogError ("incorrect number of parameters to command setBgColor");
 		}
 
-		Debug.Log ("Execute: setBgColor " + parameters [0] + "   frame " + Time.frameCount);
+		Debug.Log ("Execute: setBgColor " + string.Join (" ", parameters) + "   frame " + Time.frameCount);
 		// A wrong count is logged above and then ignored; the value goes through SetBackground,
 		// the same as setScene.
 		if (parameters.Count == 1) {

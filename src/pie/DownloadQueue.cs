@@ -19,6 +19,7 @@ namespace pie
         public static void StartNewBatch()
         {
             inBatch = true;
+            queue.Clear();
             totalDownloads = 0;
         }
 

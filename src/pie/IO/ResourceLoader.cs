@@ -131,7 +131,7 @@ namespace pie.IO
                 return audioFromDevice;
             }
 
-            var www = LoadFromCDN(path + ".ogg");
+            using var www = LoadFromCDN(path + ".ogg");
             // Only a download without errors is written to the device cache; a failed download
             // falls through to Resources.
             if (www.error == null)
@@ -158,14 +158,16 @@ namespace pie.IO
                 return textureFromFile;
             }
 
-            var www = LoadFromCDN(path + ".png");
+            using var www = LoadFromCDN(path + ".png");
             // Texture2D converts to bool through Unity's object check, so a failed download goes
-            // to the Resources fallback.
-            if (www.texture)
+            // to the Resources fallback. Each read of www.texture makes a new texture, so it is
+            // read once.
+            var texture = www.texture;
+            if (texture)
             {
                 StoreFile(path + ".png", www.bytes);
-                TextureCache.Add(path, www.texture);
-                return www.texture;
+                TextureCache.Add(path, texture);
+                return texture;
             }
 
             Debug.LogError("Couldn't download '" + path + "' from CDN; trying to load locally...");

@@ -78,7 +78,7 @@ namespace pie.ui.Story
 				// The stored mood is read before ShowActor overwrites it, so the crossfade fires
 				// only on a real mood change.
 				string currentEmotion = GetEmotion(currentActor);
-				string lineEmotion = line.Emotion;
+				string lineEmotion = string.IsNullOrWhiteSpace(line.Emotion) ? currentEmotion : line.Emotion;
 
 				ShowActor(currentActor, line.Emotion);
 
