@@ -126,7 +126,7 @@ public class ProgressiveText : MonoBehaviour
 				}
 
 				// A self-closing tag such as "<br/>" neither opens nor closes a span.
-				bool isSelfClosing = goalText[i - 1] == '/' && goalText[currentCharacter + 1] != '/';
+				bool isSelfClosing = goalText[i - 1] == '/';
 				if (tag.Length > 0 && !isSelfClosing)
 				{
 					if (isClosing)
