@@ -31,7 +31,7 @@ public class Gameflow : MonoBehaviour
     {
         if (!IsDesktop())
         {
-            pie.Control.Game.Notifications.Initialize();
+            Game.Notifications.Initialize();
         }
 
         LiveOps.Login();
@@ -75,7 +75,7 @@ public class Gameflow : MonoBehaviour
 
     public void SetVersionString()
     {
-        VersionString = "v" + Application.version + "b" + pie.Control.Game.Flow.BuildNumber + "m" + pie.Control.Game.Remote.ManifestVersion;
+        VersionString = "v" + Application.version + "b" + Game.Flow.BuildNumber + "m" + Game.Remote.ManifestVersion;
     }
 
 }

@@ -74,7 +74,7 @@ public class ResolutionPicker : MonoBehaviour
     {
         // This is height divided by width for portrait sizes, for example 1920/1080 = 1.7777. A
         // ratio with no matching name is shown as its decimal value.
-        float ratio = (float) y / (float) x;
+        float ratio = (float) y / x;
 
         // Some checks use exact float equality, so only values that compute exactly equal get a
         // name; the others need Approximately.

@@ -43,7 +43,6 @@ public class SeasonEntryUI : MonoBehaviour
         // An episode in progress counts as half an episode.
         var partialProgress = PlayerDataManager.IsSeasonActive(seasonInput.title) ? 0.5d : 0;
         // Example: next index 2, active, 5 episodes gives (2 + 0.5) / 5 = 0.5.
-        var seasonProgress = (episodeIndex + partialProgress) / seasonInput.episodes.Length;
-        return seasonProgress;
+        return (episodeIndex + partialProgress) / seasonInput.episodes.Length;
     }
 }

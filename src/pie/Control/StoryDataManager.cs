@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using pie.Data;
 using pie.Data.Stories;
@@ -36,9 +37,9 @@ namespace pie.Control
             return manifest.series.Single(series => series.seasons.Any(season => season.title == seasonTitle));
         }
 
-        public System.Collections.Generic.IEnumerable<Season> GetSeasonsByTitles(System.Collections.Generic.IEnumerable<string> seasonTitles)
+        public IEnumerable<Season> GetSeasonsByTitles(IEnumerable<string> seasonTitles)
         {
-            var seasons = new System.Collections.Generic.List<Season>();
+            var seasons = new List<Season>();
             foreach (var series in manifest.series)
             {
                 // Seasons come out in manifest order, not in the order of the requested titles; an

@@ -89,13 +89,12 @@ namespace pie.IO
         /// </summary>
         private static PlayerData CreateData() {
             Debug.Log("Creating new player data!");
-            var userData = new PlayerData(
+            return new PlayerData(
                 SaveDataVersionCode,
                 new PlayerProfile(),
                 new PlayerCurrencyData(Remote.StartingDiamonds, Remote.StartingKeys),
                 new List<PlayerSeasonData>()
             );
-            return userData;
         }
 
         public static void Debug_ResetData()

@@ -8,7 +8,7 @@ namespace pie.Data.Player
     /// </summary>
     public class PlayerProfile
     {
-        public readonly System.Collections.Generic.List<string> Bookmarks = new System.Collections.Generic.List<string>();
+        public readonly List<string> Bookmarks = new List<string>();
         public bool HasMusic = true;
         public bool HasSound = true;
 
