@@ -26,7 +26,7 @@ internal static class FileDownloader
             {
                 // This stays true only when DownloadFile returned without throwing; a caught
                 // WebException clears it so the loop goes round again.
-                bool shouldRetry = true;
+                bool downloaded = true;
                 try
                 {
                     Debug.Log("XX ATTEMPTING TO DOWNLOAD " + remotePath);
@@ -35,7 +35,7 @@ internal static class FileDownloader
                 catch (WebException e)
                 {
                     Debug.LogWarning(e.ToString());
-                    shouldRetry = false;
+                    downloaded = false;
                     // A 404 is matched against the exception text rather than the status code, and
                     // it ends the loop at once without using up a retry.
                     if (e.ToString().Contains("404"))
@@ -48,7 +48,7 @@ internal static class FileDownloader
                     retriesRemaining--;
                 }
 
-                if (shouldRetry)
+                if (downloaded)
                 {
                     return DownloadResult.Success;
                 }

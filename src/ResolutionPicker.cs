@@ -28,14 +28,14 @@ public class ResolutionPicker : MonoBehaviour
         Options.Add(new Vector2Int(1200, 1920));
 
 
-        var str = new List<string>();
+        var optionLabels = new List<string>();
         foreach (var entry in Options)
         {
-            str.Add(entry.x + " x " + entry.y + " (" + AspectRatioName(entry.x, entry.y) + ")");
+            optionLabels.Add(entry.x + " x " + entry.y + " (" + AspectRatioName(entry.x, entry.y) + ")");
         }
 
         ResolutionDropDown.ClearOptions();
-        ResolutionDropDown.AddOptions(str);
+        ResolutionDropDown.AddOptions(optionLabels);
 
         SetSelectedResolution();
     }

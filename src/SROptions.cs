@@ -77,9 +77,9 @@ public class SROptions {
     public void ClearFileCache()
     {
         Debug.Log("Clearing local cache...");
-        var modLocalPath = Application.temporaryCachePath;
+        var cachePath = Application.temporaryCachePath;
 
-        DirectoryInfo directory = new DirectoryInfo(modLocalPath);
+        DirectoryInfo directory = new DirectoryInfo(cachePath);
         foreach (DirectoryInfo subDir in directory.EnumerateDirectories())
         {
             subDir.Delete(recursive: true);

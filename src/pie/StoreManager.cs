@@ -101,9 +101,9 @@ namespace pie
 
         private void AddSeasonToRow(Season season, GameObject row)
         {
-            var seasonEntryUI = CreateSeasonEntry(season);
-            AddSeasonToRow(seasonEntryUI, row);
-            Destroy(seasonEntryUI);
+            var seasonEntry = CreateSeasonEntry(season);
+            AddSeasonToRow(seasonEntry, row);
+            Destroy(seasonEntry);
         }
 
         private void AddSeasonToRow(GameObject seasonEntry, GameObject row)
@@ -144,8 +144,8 @@ namespace pie
         private GameObject CreateSeasonEntry(Season season)
         {
             var seasonEntry = Instantiate(SeasonPrefab);
-            var seasonButton = seasonEntry.GetComponent<SeasonEntryUI>();
-            seasonButton.Initialize(season);
+            var seasonEntryUI = seasonEntry.GetComponent<SeasonEntryUI>();
+            seasonEntryUI.Initialize(season);
             return seasonEntry;
         }
     }

@@ -65,15 +65,15 @@ namespace pie.IO
             return asset.text;
         }
 
-        public static Texture2D LoadCover(string episodeName)
+        public static Texture2D LoadCover(string coverName)
         {
-            var path = "images/covers/" + episodeName;
+            var path = "images/covers/" + coverName;
             return LoadImage(path);
         }
 
-        public static Texture2D LoadDetailCover(string episodeName)
+        public static Texture2D LoadDetailCover(string coverName)
         {
-            var path = "images/covers/" + episodeName;
+            var path = "images/covers/" + coverName;
             return LoadImage(path);
         }
 
@@ -179,9 +179,9 @@ namespace pie.IO
         /// </summary>
         private static UnityEngine.Object LoadFromResources(string path, bool doLog = true)
         {
-            var image = Resources.Load(path);
+            var asset = Resources.Load(path);
 
-            if (image == null)
+            if (asset == null)
             {
                 Debug.LogWarning("Unable to load " + path);
             } else if (doLog)
@@ -189,7 +189,7 @@ namespace pie.IO
                 Debug.Log("Loaded " + path);
             }
 
-            return image;
+            return asset;
         }
 
         /// <summary>
